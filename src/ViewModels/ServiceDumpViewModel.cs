@@ -15,7 +15,7 @@ public class ServiceDumpViewModel : Screen, IHandle<AppBusyMessage>
     private IEventAggregator _eventAggregator;
     private bool _dumpingService;
     private Canceller _canceller = new();
-    private readonly ILog _logger = LogProvider.GetCurrentClassLogger();
+    private readonly Melranex.Logging.Abstractions.ILog _logger = LogProvider.GetCurrentClassLogger();
 
     private bool _canCreateServiceDump = true;
 

@@ -1,0 +1,7 @@
+namespace LorbeRel.DiagnosticsTool.Logic.WindowsRegistry
+{
+    public interface IRegistryFacade
+    {
+        void DisableDnsCacheService();
+    }
+}

@@ -1,0 +1,10 @@
+namespace LorbeRel.DiagnosticsTool.ViewModels.Enums
+{
+    public enum CurrentDiagnosticsState
+    {
+        NotExecuted,
+        Executing,
+        Complete,
+        Failed
+    }
+}
