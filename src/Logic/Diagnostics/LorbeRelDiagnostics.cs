@@ -56,7 +56,7 @@ namespace LorbeRel.DiagnosticsTool.Logic.Diagnostics
                 .Distinct(StringComparer.OrdinalIgnoreCase);
 
             Directory.CreateDirectory(_diagnosticsFolder);
-            string reportPath = Path.Combine(_diagnosticsFolder, $"diagnostics-{DateTime.Now:yyyyMMdd-HHmmss}.zip");
+            string reportPath = Path.Combine(_diagnosticsFolder, $"diagnostics-{DateTime.Now:yyyyMMdd-HHmmss-fff}.zip");
             using var report = ZipFile.Open(reportPath, ZipArchiveMode.Create);
             foreach (string file in files)
             {
