@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -20,12 +21,12 @@ public class DumpTests
         app.Shell.AppDump.CreateAppDump();
         await Harness.Until(() => DumpFolder("LorbeRel.exe") != null);
         Assert.Equal(new[] { false, false, true, false, false, false }, app.ButtonsEnabled);
-        string dumpsFolder = DumpFolder("LorbeRel.exe");
-        File.WriteAllText(Path.Combine(dumpsFolder, "app-crash.dmp"), "dump");
+        string dump = Path.Combine(DumpFolder("LorbeRel.exe"), Guid.NewGuid() + ".dmp");
+        File.WriteAllText(dump, "dump");
         await app.NotBusy();
 
-        Assert.True(File.Exists(Path.Combine(dumpsFolder, "app-crash.zip")));
-        Assert.False(File.Exists(Path.Combine(dumpsFolder, "app-crash.dmp")));
+        Assert.True(File.Exists(Path.ChangeExtension(dump, ".zip")));
+        Assert.False(File.Exists(dump));
         Assert.Null(DumpFolder("LorbeRel.exe"));
         Assert.All(app.ButtonsEnabled, Assert.True);
     }
@@ -56,11 +57,11 @@ public class DumpTests
 
         app.Shell.ServiceDump.CreateServiceDump();
         await Harness.Until(() => DumpFolder("lorberel-service.exe") != null);
-        string dumpsFolder = DumpFolder("lorberel-service.exe");
-        File.WriteAllText(Path.Combine(dumpsFolder, "service-crash.dmp"), "dump");
+        string dump = Path.Combine(DumpFolder("lorberel-service.exe"), Guid.NewGuid() + ".dmp");
+        File.WriteAllText(dump, "dump");
         await app.NotBusy();
 
-        Assert.True(File.Exists(Path.Combine(dumpsFolder, "service-crash.zip")));
+        Assert.True(File.Exists(Path.ChangeExtension(dump, ".zip")));
         Assert.Null(DumpFolder("lorberel-service.exe"));
         Assert.Contains(app.Shell.Log.Items, line => line.StartsWith("Info: Dump file was saved to"));
     }

@@ -1,8 +1,8 @@
 /*
  * Holds the log lines shown in the log panel and the overall diagnostics state that drives the
  * status icon. A busy message clears the lines and sets Executing. The matching not-busy message
- * sets Complete if any line was logged and NotExecuted if none was. An Error-level line marks the
- * run Failed and opens the panel.
+ * keeps Failed, else sets Complete if any line was logged and NotExecuted if none was. An
+ * Error-level line marks the run Failed and opens the panel.
  */
 using System.Linq;
 using System.Threading;
@@ -57,9 +57,9 @@ namespace LorbeRel.DiagnosticsTool.ViewModels
                 Items.Clear();
             }
 
-            // Example: busy gives Executing; not-busy after three logged lines gives Complete;
-            // not-busy with no lines gives NotExecuted.
-            CurrentDiagnosticsState = message.IsBusy ? CurrentDiagnosticsState.Executing : Items.Any() ? CurrentDiagnosticsState.Complete : CurrentDiagnosticsState.NotExecuted;
+            // Example: busy gives Executing; not-busy after an Error line keeps Failed; not-busy
+            // after three logged lines gives Complete; not-busy with no lines gives NotExecuted.
+            CurrentDiagnosticsState = message.IsBusy ? CurrentDiagnosticsState.Executing : CurrentDiagnosticsState == CurrentDiagnosticsState.Failed ? CurrentDiagnosticsState.Failed : Items.Any() ? CurrentDiagnosticsState.Complete : CurrentDiagnosticsState.NotExecuted;
             await Task.CompletedTask;
         }
 
