@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using Liberation.Diagnostics.Core;
+using LorbeRel.DiagnosticsTool.Logic.Diagnostics;
 using LorbeRel.DiagnosticsTool.UI;
 using Xunit;
 
@@ -45,6 +48,32 @@ public class DiagnosticsTests
             server.Stop();
             File.Delete(Path.Combine(AppLogsFolder, "app-test.log"));
         }
+    }
+
+    [Fact]
+    public void Report_TakesEachWantedFileOnceAndHonoursTheToken()
+    {
+        string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        string logs = Path.Combine(root, "logs");
+        string temp = Path.Combine(root, "temp");
+        foreach (string file in new[] { "logs/a.log", "logs/b.txt", "logs/sub/c.nwl", "temp/LorbeRel-setup.log", "temp/other.log" })
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, file)));
+            File.WriteAllText(Path.Combine(root, file), file);
+        }
+
+        string missing = Path.Combine(root, "missing");
+        var diagnostics = new LorbeRelDiagnostics(logs, missing, temp, missing, Path.Combine(root, "out"), missing, missing);
+        string[] Entries(bool enumerateSubFolders)
+        {
+            var settings = new DiagnosticsSettings { FoldersPaths = new[] { logs, missing }, EnumerateSubFolders = enumerateSubFolders };
+            using var zip = ZipFile.OpenRead(diagnostics.CreateReport(settings, CancellationToken.None));
+            return zip.Entries.Select(entry => Path.GetFileName(entry.FullName)).OrderBy(name => name).ToArray();
+        }
+
+        Assert.Equal(new[] { "a.log", "b.txt", "LorbeRel-setup.log" }, Entries(false));
+        Assert.Equal(new[] { "a.log", "b.txt", "c.nwl", "LorbeRel-setup.log" }, Entries(true));
+        Assert.Throws<OperationCanceledException>(() => diagnostics.CreateReport(new DiagnosticsSettings { FoldersPaths = new[] { logs } }, new CancellationToken(true)));
     }
 
     [Fact]

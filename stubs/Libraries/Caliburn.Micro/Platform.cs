@@ -69,6 +69,7 @@ namespace Caliburn.Micro
             var window = view as Window ?? new Window
             {
                 Content = view,
+                DataContext = rootModel,
                 SizeToContent = SizeToContent.WidthAndHeight,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
                 Owner = Application.Current.MainWindow
