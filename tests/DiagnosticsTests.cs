@@ -35,12 +35,14 @@ public class DiagnosticsTests
 
                 var popup = Assert.IsType<ReportSentPopupViewModel>(app.Dialogs.Shown.Last());
                 Assert.Equal(includeInstalledApps ? 2 : 1, popup.TicketNumber);
-                string report = Directory.GetFiles(server.UploadsFolder, "*.zip", SearchOption.AllDirectories)
-                    .OrderBy(File.GetLastWriteTimeUtc).Last();
-                using var zip = ZipFile.OpenRead(report);
-                var entry = zip.Entries.Single(e => e.FullName.EndsWith("LorbeRel/logs/app-test.log"));
-                Assert.Equal("app log line", new StreamReader(entry.Open()).ReadToEnd());
-                Assert.Equal(includeInstalledApps, zip.GetEntry("installed-apps.txt") != null);
+                using (var zip = ZipFile.OpenRead(Directory.GetFiles(server.UploadsFolder, "*.zip", SearchOption.AllDirectories).Single()))
+                {
+                    var entry = zip.Entries.Single(e => e.FullName.EndsWith("LorbeRel/logs/app-test.log"));
+                    Assert.Equal("app log line", new StreamReader(entry.Open()).ReadToEnd());
+                    Assert.Equal(includeInstalledApps, zip.GetEntry("installed-apps.txt") != null);
+                }
+
+                Directory.Delete(server.UploadsFolder, true);
             }
         }
         finally
