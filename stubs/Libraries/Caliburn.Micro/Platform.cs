@@ -100,9 +100,9 @@ namespace Caliburn.Micro
         /// </summary>
         private static void BindChildren(DependencyObject parent, object viewModel)
         {
+            var type = viewModel.GetType();
             foreach (var child in LogicalTreeHelper.GetChildren(parent).OfType<FrameworkElement>())
             {
-                var type = viewModel.GetType();
                 var property = child.Name.Length == 0 ? null : type.GetProperty(child.Name);
                 switch (child)
                 {
