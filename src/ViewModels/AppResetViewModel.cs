@@ -29,11 +29,17 @@ namespace LorbeRel.DiagnosticsTool.ViewModels
 
         public async void AppReset()
         {
-            await _eventAggregator.PublishOnUIThreadAsync(new AppBusyMessage(true));
-            // Task.Run keeps the reset from blocking the UI thread while the awaiting method waits
-            // for it.
-            await Task.Run(() => _appReset.Reset());
-            await _eventAggregator.PublishOnUIThreadAsync(new AppBusyMessage(false));
+            try
+            {
+                await _eventAggregator.PublishOnUIThreadAsync(new AppBusyMessage(true));
+                // Task.Run keeps the reset from blocking the UI thread while the awaiting method
+                // waits for it.
+                await Task.Run(() => _appReset.Reset());
+            }
+            finally
+            {
+                await _eventAggregator.PublishOnUIThreadAsync(new AppBusyMessage(false));
+            }
         }
 
         public async Task HandleAsync(AppBusyMessage message, CancellationToken cancellationToken)

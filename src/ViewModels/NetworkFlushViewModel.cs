@@ -29,11 +29,17 @@ namespace LorbeRel.DiagnosticsTool.ViewModels
 
         public async void NetworkFlush()
         {
-            await _eventAggregator.PublishOnUIThreadAsync(new AppBusyMessage(true));
-            // The await keeps the not-busy message from being published until the flush has
-            // returned.
-            await Task.Run(() => _networkFlush.Execute());
-            await _eventAggregator.PublishOnUIThreadAsync(new AppBusyMessage(false));
+            try
+            {
+                await _eventAggregator.PublishOnUIThreadAsync(new AppBusyMessage(true));
+                // The await keeps the not-busy message from being published until the flush has
+                // returned.
+                await Task.Run(() => _networkFlush.Execute());
+            }
+            finally
+            {
+                await _eventAggregator.PublishOnUIThreadAsync(new AppBusyMessage(false));
+            }
         }
 
         public void Handle(AppBusyMessage message) => CanNetworkFlush = !message.IsBusy;
