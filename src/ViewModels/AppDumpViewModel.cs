@@ -44,23 +44,23 @@ namespace LorbeRel.DiagnosticsTool.ViewModels
 
         public async void CreateAppDump()
         {
+            // A click during a running dump cancels through the same Canceller that Execute
+            // received, instead of starting a second dump; the running dump's finally block then
+            // ends it.
+            if (DumpingApp)
+            {
+                _canceller.Cancel();
+                return;
+            }
+
             try
             {
-                // A click during a running dump cancels through the same Canceller that Execute
-                // received, instead of starting a second dump.
-                if (DumpingApp)
-                {
-                    _canceller.Cancel();
-                }
-                else
-                {
-                    // The flag is set before busy is published, so this view model's own
-                    // HandleAsync sees it and keeps the button enabled for cancelling.
-                    DumpingApp = true;
-                    await _eventAggregator.PublishOnUIThreadAsync(new AppBusyMessage(true));
-                    _logger.Info("Waiting for app dump file to be created");
-                    await _strategy.Execute(_canceller);
-                }
+                // The flag is set before busy is published, so this view model's own
+                // HandleAsync sees it and keeps the button enabled for cancelling.
+                DumpingApp = true;
+                await _eventAggregator.PublishOnUIThreadAsync(new AppBusyMessage(true));
+                _logger.Info("Waiting for app dump file to be created");
+                await _strategy.Execute(_canceller);
             }
             catch (OperationCanceledException)
             {

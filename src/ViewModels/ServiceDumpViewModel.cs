@@ -41,14 +41,14 @@ public class ServiceDumpViewModel : Screen, IHandle<AppBusyMessage>
 
     public async void CreateServiceDump()
     {
+        if (DumpingService)
+        {
+            _canceller.Cancel();
+            return;
+        }
+
         try
         {
-            if (DumpingService)
-            {
-                _canceller.Cancel();
-                return;
-            }
-
             DumpingService = true;
             await _eventAggregator.PublishOnUIThreadAsync(new AppBusyMessage(true));
             _logger.Info("Waiting for service dump file to be created");
