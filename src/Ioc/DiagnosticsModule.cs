@@ -173,9 +173,9 @@ public class DiagnosticsModule : Autofac.Module
 
     private static string SystemTempFolder()
     {
-        string localAppDataFolder = Environment.GetFolderPath(
+        string windowsFolder = Environment.GetFolderPath(
             Environment.SpecialFolder.Windows);
-        return Path.Combine(localAppDataFolder, "Temp");
+        return Path.Combine(windowsFolder, "Temp");
     }
 
     private static string UpdaterLogsFolder()
